@@ -40,12 +40,25 @@ namespace CleanAllBinDlls
 
 		static void Main(string[] args)
 		{
-			string RootPath = @"C:\projects\contoso.portal";
+			if (args.Length == 0)
+			{
+				ShowUsageMessage();
+				return;
+			}
+			string RootPath = args[0];
 			DirectoryInfo rootInfo = new DirectoryInfo(RootPath);
 
-			DeleteMatches(debug_pattern, rootInfo);
-			DeleteMatches(release_pattern, rootInfo);
-            DeleteMatches(obj_pattern, rootInfo);
+			try
+			{
+				DeleteMatches(debug_pattern, rootInfo);
+				DeleteMatches(release_pattern, rootInfo);
+				DeleteMatches(obj_pattern, rootInfo);
+			}
+			catch (Exception e) when (e is DirectoryNotFoundException || e is UnauthorizedAccessException)
+			{
+				ShowPathMessage();
+				return;
+			}
 			Console.WriteLine("Cleanup complete");
 		}
 
