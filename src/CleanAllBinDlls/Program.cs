@@ -81,7 +81,7 @@ namespace CleanAllBinDlls
 				catch (IOException) { continue; }
 
 
-				bool IsMatch = CompareWildcard(fullName, Pattern, true);
+				bool IsMatch = CompareWildcard(fullName.Replace(Path.DirectorySeparatorChar, '\\'), Pattern, true);
 
 				if (!IsMatch) continue;
 				try

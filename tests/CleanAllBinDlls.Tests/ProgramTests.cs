@@ -43,4 +43,26 @@ public class ProgramTests
 		Assert.Contains("Path not found or no permissions", output);
 		Assert.DoesNotContain("Cleanup complete", output);
 	}
+
+	[Fact]
+	public void CleanDeletesOnlyMatchingFiles()
+	{
+		string root = Directory.CreateTempSubdirectory().FullName;
+		string[] gone = { "A/bin/Debug/A.dll", "A/bin/Release/net48/B.DLL", "A/obj/Debug/x.cache" };
+		string[] kept = { "A/bin/Debug/A.pdb", "A/bin/Other/C.dll", "A/src/Keep.dll" };
+		foreach (var file in gone.Concat(kept))
+		{
+			string path = Path.Combine(root, file);
+			Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+			File.WriteAllText(path, "");
+		}
+
+		string output = Run(root);
+
+		Assert.Contains("Cleanup complete", output);
+		var left = Directory.GetFiles(root, "*", SearchOption.AllDirectories)
+			.Select(path => Path.GetRelativePath(root, path).Replace('\\', '/')).Order();
+		Assert.Equal(kept, left);
+		Directory.Delete(root, true);
+	}
 }
